@@ -1,0 +1,11 @@
+using System;
+
+/// <summary>
+/// Serializable save record; SaveDataBinder does not accept this type when reading.
+/// </summary>
+[Serializable]
+class UserSettings
+{
+    public bool personalizedAds;
+    public string dateAndTime;
+}

@@ -1,0 +1,48 @@
+// Stand-in for Google Play Games (GooglePlayGames, GooglePlayGames.BasicApi): no sign-in service is
+// reached. The local player is signed in, the best score of each leaderboard is kept while the game
+// runs, and showing the leaderboards prints them.
+using System;
+using System.Collections.Generic;
+using GooglePlayGames.BasicApi;
+using UnityEngine;
+using UnityEngine.SocialPlatforms;
+
+namespace GooglePlayGames.BasicApi
+{
+    public class PlayGamesClientConfiguration
+    {
+        public class Builder
+        {
+            public PlayGamesClientConfiguration Build() => new PlayGamesClientConfiguration();
+        }
+    }
+}
+
+namespace GooglePlayGames
+{
+    public class PlayGamesPlatform : ISocialPlatform, ILocalUser
+    {
+        static PlayGamesPlatform instance;
+        internal readonly Dictionary<string, long> bestScores = new Dictionary<string, long>();
+
+        public static void InitializeInstance(PlayGamesClientConfiguration configuration) => instance = new PlayGamesPlatform();
+
+        public static void Activate() => Social.Active = instance;
+
+        public ILocalUser localUser => this;
+
+        // The local player is always signed in.
+        public void Authenticate(Action<bool> callback) => callback(true);
+
+        public void ReportScore(long score, string board, Action<bool> callback)
+        {
+            bestScores[board] = Math.Max(score, bestScores.GetValueOrDefault(board));
+            callback(true);
+        }
+
+        public void ShowLeaderboardUI()
+        {
+            foreach (KeyValuePair<string, long> board in bestScores) Debug.Log("Leaderboard " + board.Key + ": " + board.Value);
+        }
+    }
+}
