@@ -17,8 +17,8 @@ class BananPung
 public class InAppPurchases : MonoBehaviour, IStoreListener
 {
 
-    private static IStoreController m_StoreController;
-    private static IExtensionProvider m_StoreExtensionProvider;
+    private IStoreController m_StoreController;
+    private IExtensionProvider m_StoreExtensionProvider;
 
     public static string removeAds = "remove_ads";
     public Button removeAdsButton;
