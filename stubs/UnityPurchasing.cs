@@ -90,6 +90,7 @@ namespace UnityEngine.Purchasing
     class StandInStore : IStoreController, IExtensionProvider, IAppleExtensions
     {
         static bool paysNext;
+        static string nextReceipt;
         readonly IStoreListener listener;
 
         public ProductCollection products { get; }
@@ -100,8 +101,12 @@ namespace UnityEngine.Purchasing
             this.products = products;
         }
 
-        // Only a test calls this: the next purchase is paid.
-        internal static void PayNextPurchase() => paysNext = true;
+        // Only a test calls this: the next purchase is paid, with the given receipt if there is one.
+        internal static void PayNextPurchase(string receipt = null)
+        {
+            paysNext = true;
+            nextReceipt = receipt;
+        }
 
         public void InitiatePurchase(Product product)
         {
@@ -111,7 +116,7 @@ namespace UnityEngine.Purchasing
                 return;
             }
             paysNext = false;
-            product.receipt = JsonSerializer.Serialize(new Security.Receipt
+            product.receipt = nextReceipt ?? JsonSerializer.Serialize(new Security.Receipt
             {
                 productID = product.definition.id,
                 transactionID = Guid.NewGuid().ToString(),
