@@ -161,7 +161,9 @@ static class Program
         player.gameObject.AddComponent<Rigidbody2D>();
         player.gameObject.AddComponent<SpriteRenderer>();
         player.gameObject.AddComponent<Collider2D>();
-        Box(Script<ScoreCounter>().gameObject, -2.5f, 0.92f, 0.2f, 8);
+        ScoreCounter counter = Script<ScoreCounter>();
+        counter.ScoreText.text = "0";
+        Box(counter.gameObject, -2.5f, 0.92f, 0.2f, 8);
         MineController mines = Script<MineController>();
         mines.MineSpawner = 1.5f;
         GameObject[] mine = lanes.Select((y, i) => Prefab("Mine" + (i + 1), "Mine", y)).ToArray();
