@@ -91,6 +91,10 @@ public class BannerScript : MonoBehaviour
     {
         //Adunit ID
         string adUnitId = "ca-app-pub-0000000000000000/0000000000";
+        if (bannerView != null)
+        {
+            bannerView.Destroy();
+        }
         bannerView = new BannerView(adUnitId, AdSize.Banner, AdPosition.Bottom);
 
         bannerView.OnAdLoaded += HandleOnAdLoaded;
@@ -137,6 +141,7 @@ public class BannerScript : MonoBehaviour
     string GetConsentDecision()
     {
         BinaryFormatter binaryFormatter = new BinaryFormatter();
+        binaryFormatter.Binder = new SaveDataBinder();
         FileStream stream = File.Open(Application.persistentDataPath + "/usersettings.minerush", FileMode.Open);
 
         UserSettings data = (UserSettings)binaryFormatter.Deserialize(stream);
@@ -158,6 +163,7 @@ public class BannerScript : MonoBehaviour
     bool GetBoolConsentDecision()
     {
         BinaryFormatter binaryFormatter = new BinaryFormatter();
+        binaryFormatter.Binder = new SaveDataBinder();
         FileStream stream = File.Open(Application.persistentDataPath + "/usersettings.minerush", FileMode.Open);
 
         UserSettings data = (UserSettings)binaryFormatter.Deserialize(stream);

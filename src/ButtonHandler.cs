@@ -108,6 +108,7 @@ public class ButtonHandler : MonoBehaviour
         if (File.Exists(Application.persistentDataPath + "/highscore.minerush"))
         {
             BinaryFormatter binaryFormatter = new BinaryFormatter();
+            binaryFormatter.Binder = new SaveDataBinder();
             FileStream stream = File.Open(Application.persistentDataPath + "/highscore.minerush", FileMode.Open);
 
             PlayerData data = (PlayerData)binaryFormatter.Deserialize(stream);
@@ -124,6 +125,7 @@ public class ButtonHandler : MonoBehaviour
         if (File.Exists(Application.persistentDataPath + "/pearls.minerush"))
         {
             BinaryFormatter binaryFormatter = new BinaryFormatter();
+            binaryFormatter.Binder = new SaveDataBinder();
             FileStream stream = File.Open(Application.persistentDataPath + "/pearls.minerush", FileMode.Open);
 
             PearlData data = (PearlData)binaryFormatter.Deserialize(stream);
@@ -162,6 +164,7 @@ public class ButtonHandler : MonoBehaviour
     void SetShopButtonImage()
     {
         BinaryFormatter binaryFormatter = new BinaryFormatter();
+        binaryFormatter.Binder = new SaveDataBinder();
         FileStream stream = File.Open(Application.persistentDataPath + "/skins.minerush", FileMode.Open);
 
         SubmarineData data = (SubmarineData)binaryFormatter.Deserialize(stream);
@@ -205,6 +208,7 @@ public class ButtonHandler : MonoBehaviour
         if (File.Exists(Application.persistentDataPath + "/sound.minerush"))
         {
             BinaryFormatter binaryFormatter = new BinaryFormatter();
+            binaryFormatter.Binder = new SaveDataBinder();
             FileStream stream = File.Open(Application.persistentDataPath + "/sound.minerush", FileMode.Open);
 
             SoundData data = (SoundData)binaryFormatter.Deserialize(stream);

@@ -77,6 +77,7 @@ public class InterstitialScript : MonoBehaviour
     private string GetConsentDecision()
     {
         BinaryFormatter formatter = new BinaryFormatter();
+        formatter.Binder = new SaveDataBinder();
         FileStream stream = File.Open(Application.persistentDataPath + "/usersettings.minerush", FileMode.Open);
         UserSettings personalAdsChoice = (UserSettings) formatter.Deserialize(stream);
         stream.Close();
@@ -90,6 +91,7 @@ public class InterstitialScript : MonoBehaviour
     private bool GetBoolConsentDecision()
     {
         BinaryFormatter formatter = new BinaryFormatter();
+        formatter.Binder = new SaveDataBinder();
         FileStream stream = File.Open(Application.persistentDataPath + "/usersettings.minerush", FileMode.Open);
         UserSettings personalAdsChoice = (UserSettings) formatter.Deserialize(stream);
         stream.Close();

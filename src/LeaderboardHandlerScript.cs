@@ -19,8 +19,6 @@ public class LeaderboardHandlerScript : MonoBehaviour
         DontDestroyOnLoad(this);
         
         SignIn();
-        
-        AddScoreToLeaderboard(GetHighscore(), "YOUR_LEADERBOARD_ID");
     }
 
     private void SignIn()
@@ -28,6 +26,7 @@ public class LeaderboardHandlerScript : MonoBehaviour
         Social.localUser.Authenticate((bool success) =>
         {
             Debug.Log(success ? "-------Authenticate------> SUCCESS" : "-------Authenticate------> FAILURE");
+            AddScoreToLeaderboard(GetHighscore(), "YOUR_LEADERBOARD_ID");
         });
     }
 
@@ -38,6 +37,7 @@ public class LeaderboardHandlerScript : MonoBehaviour
         if (File.Exists(Application.persistentDataPath + "/highscore.minerush"))
         {
             BinaryFormatter formatter = new BinaryFormatter();
+            formatter.Binder = new SaveDataBinder();
             FileStream stream = File.Open(Application.persistentDataPath + "/highscore.minerush", FileMode.Open);
             PlayerData data = (PlayerData)formatter.Deserialize(stream);
             stream.Close();

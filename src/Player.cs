@@ -110,6 +110,7 @@ public class Player : MonoBehaviour
         if (IncreaseFailureRateExists())
         {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new SaveDataBinder();
             FileStream file = File.Open(Application.persistentDataPath + "/failurerate.minerush", FileMode.Open);
             Failure data = (Failure)bf.Deserialize(file);
             file.Close();
@@ -186,6 +187,7 @@ public class Player : MonoBehaviour
         if (File.Exists(Application.persistentDataPath + "/skins.minerush"))
         {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new SaveDataBinder();
             FileStream file = File.Open(Application.persistentDataPath + "/skins.minerush", FileMode.Open);
             SubmarineData data = (SubmarineData)bf.Deserialize(file);
             file.Close();
@@ -246,6 +248,7 @@ public class Player : MonoBehaviour
         if (File.Exists(Application.persistentDataPath + "/sound.minerush"))
         {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new SaveDataBinder();
             FileStream file = File.Open(Application.persistentDataPath + "/sound.minerush", FileMode.Open);
             SoundData data = (SoundData)bf.Deserialize(file);
             file.Close();

@@ -88,6 +88,7 @@ public class ScoreCounter : MonoBehaviour {
         if (File.Exists(Application.persistentDataPath + "/highscore.minerush"))
         {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new SaveDataBinder();
             FileStream file = File.Open(Application.persistentDataPath + "/highscore.minerush", FileMode.Open);
             PlayerData data = (PlayerData)bf.Deserialize(file);
             file.Close();
@@ -119,6 +120,7 @@ public class ScoreCounter : MonoBehaviour {
         if (File.Exists(Application.persistentDataPath + "/pearls.minerush"))
         {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new SaveDataBinder();
             FileStream file = File.Open(Application.persistentDataPath + "/pearls.minerush", FileMode.Open);
             PearlData data = (PearlData)bf.Deserialize(file);
             file.Close();

@@ -39,6 +39,22 @@ class SaveDataBinder : SerializationBinder
         {
             return typeof(PearlData);
         }
+        if (typeName == typeof(PlayerData).FullName)
+        {
+            return typeof(PlayerData);
+        }
+        if (typeName == typeof(Failure).FullName)
+        {
+            return typeof(Failure);
+        }
+        if (typeName == typeof(SoundData).FullName)
+        {
+            return typeof(SoundData);
+        }
+        if (typeName == typeof(UserSettings).FullName)
+        {
+            return typeof(UserSettings);
+        }
         // Any other type named in a save file makes Deserialize throw here.
         throw new SerializationException("Unexpected type in save file: " + typeName);
     }
@@ -166,7 +182,7 @@ public class ShopScript : MonoBehaviour
         if (File.Exists(Application.persistentDataPath + "/skins.minerush"))
         {
             BinaryFormatter bf = new BinaryFormatter();
-            // The binder limits the file to the two save record types.
+            // The binder limits the file to the save record types.
             bf.Binder = new SaveDataBinder();
             FileStream file = File.Open(Application.persistentDataPath + "/skins.minerush", FileMode.Open);
             // If the file holds a PearlData record, the binder lets it through and this cast

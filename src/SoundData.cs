@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// Serializable save record; SaveDataBinder does not accept this type when reading.
+/// Serializable save record; SaveDataBinder accepts this type when reading.
 /// </summary>
 [Serializable]
 class SoundData

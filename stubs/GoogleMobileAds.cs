@@ -1,5 +1,6 @@
 // Stand-in for the Google Mobile Ads SDK (GoogleMobileAds.Api and its AppLovin mediation): no ad
-// network is reached. Loading an ad succeeds at once and prints what was asked; Show and Destroy print.
+// network is reached. Loading an ad succeeds at once (a banner fails when a test has set offline) and
+// prints what was asked; Show and Destroy print.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,6 +48,8 @@ namespace GoogleMobileAds.Api
         readonly string adUnitId;
         readonly AdPosition position;
         bool destroyed;
+        // Only a test sets this: no network, so a banner fails to load.
+        internal static bool offline;
 
         public event EventHandler<EventArgs> OnAdLoaded, OnAdOpening, OnAdClosed, OnAdLeavingApplication;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
@@ -60,7 +63,8 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request)
         {
             Debug.Log("Banner ad " + adUnitId + " at the " + position + ": " + request);
-            OnAdLoaded?.Invoke(this, EventArgs.Empty);
+            if (offline) OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs());
+            else OnAdLoaded?.Invoke(this, EventArgs.Empty);
         }
 
         public void Destroy()

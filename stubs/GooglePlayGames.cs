@@ -1,6 +1,6 @@
 // Stand-in for Google Play Games (GooglePlayGames, GooglePlayGames.BasicApi): no sign-in service is
-// reached. The local player is signed in, the best score of each leaderboard is kept while the game
-// runs, and showing the leaderboards prints them.
+// reached. The local player is signed in on the next frame, the best score of each leaderboard is
+// kept while the game runs, and showing the leaderboards prints them.
 using System;
 using System.Collections.Generic;
 using GooglePlayGames.BasicApi;
@@ -31,11 +31,19 @@ namespace GooglePlayGames
 
         public ILocalUser localUser => this;
 
-        // The local player is always signed in.
-        public void Authenticate(Action<bool> callback) => callback(true);
+        bool signedIn;
 
+        // The local player is always signed in, with the answer on the next frame, as the service answers later.
+        public void Authenticate(Action<bool> callback) => Engine.later += () => callback(signedIn = true);
+
+        // A score is taken only once the player is signed in.
         public void ReportScore(long score, string board, Action<bool> callback)
         {
+            if (!signedIn)
+            {
+                callback(false);
+                return;
+            }
             bestScores[board] = Math.Max(score, bestScores.GetValueOrDefault(board));
             callback(true);
         }

@@ -282,6 +282,8 @@ namespace UnityEngine
         internal static Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static string scene, nextScene;
         internal static bool quit;
+        // What a stand-in service answers at the start of the next frame.
+        internal static Action later;
         static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
         // An exception in a script is printed and the game goes on, as in the engine.
@@ -333,6 +335,9 @@ namespace UnityEngine
 
         internal static void Frame()
         {
+            Action answers = later;
+            later = null;
+            if (answers != null) Safely(answers);
             StartAll();
             SendToAll("FixedUpdate");
             Triggers();

@@ -22,6 +22,8 @@ public abstract class GameTest
         PlayerPrefs.values.Clear();
         Application.platform = RuntimePlatform.Android;
         Engine.quit = false;
+        Engine.later = null;
+        GoogleMobileAds.Api.BannerView.offline = false;
         Console.SetOut(printed);
     }
 

@@ -30,10 +30,31 @@ public class RuleTests : GameTest
     public void ShopRefusesAPearlsFileOfAnotherRecord()
     {
         StartToMenu();
-        Save("pearls", new PlayerData { highscore = 3 });
+        Save("pearls", new BananPung { bananflugor = true });
         Run("click shopButton");
-        Assert.Contains("SerializationException: Unexpected type in save file: PlayerData", Printed);
+        Assert.Contains("SerializationException: Unexpected type in save file: BananPung", Printed);
         Assert.Equal("", Text("currentPearls"));
+    }
+
+    [Theory]
+    [InlineData("highscore")]
+    [InlineData("sound")]
+    public void ARunRefusesASaveFileOfAnotherRecord(string file)
+    {
+        StartToMenu();
+        Save(file, new BananPung { bananflugor = true });
+        Run("click playButton");
+        Assert.Contains("SerializationException: Unexpected type in save file: BananPung", Printed);
+    }
+
+    [Fact]
+    public void ABannerThatFailsToLoadIsDestroyedBeforeTheNextRequest()
+    {
+        GoogleMobileAds.Api.BannerView.offline = true;
+        Start("wait 3", "click acceptButton", "wait 0.5");
+        int requested = Printed.Split("at the Bottom").Length - 1;
+        Assert.True(requested > 1);
+        Assert.Equal(requested - 1, Printed.Split("Banner ad destroyed").Length - 1);
     }
 
     [Theory]
