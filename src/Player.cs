@@ -83,11 +83,11 @@ public class Player : MonoBehaviour
             if (Input.touchCount > 0)
             {
 
-                AudioSource.PlayClipAtPoint(movementSound, transform.position, 0.1f);
                 //Gets the touch input from either phone or mobile emulator
                 Touch touch = Input.touches[0];
                 if (touch.phase == TouchPhase.Began)
                 {
+                    AudioSource.PlayClipAtPoint(movementSound, transform.position, 0.1f);
                     if (player.transform.position == pos1) player.transform.position = pos2;
                     else if (player.transform.position == pos2) player.transform.position = pos3;
                     else if (player.transform.position == pos3) player.transform.position = pos4;

@@ -25,7 +25,8 @@ public class SettingsScript : MonoBehaviour
     private bool GetConsent()
     {
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream file = File.Open(Application.persistentDataPath + "/usersettings.minerush", FileMode.Open);
+        bf.Binder = new SaveDataBinder();
+        using FileStream file = File.Open(Application.persistentDataPath + "/usersettings.minerush", FileMode.Open);
         UserSettings data = (UserSettings)bf.Deserialize(file);
         file.Close();
 
@@ -35,16 +36,17 @@ public class SettingsScript : MonoBehaviour
     private void ConsentToggleClick(bool newValue)
     {
         BinaryFormatter bf = new BinaryFormatter();
-        FileStream file = File.Open(Application.persistentDataPath + "/usersettings.minerush", FileMode.Open);
+        bf.Binder = new SaveDataBinder();
+        using FileStream file = File.Open(Application.persistentDataPath + "/usersettings.minerush", FileMode.Open);
         UserSettings data = (UserSettings)bf.Deserialize(file);
         file.Close();
 
         data.personalizedAds = newValue;
         data.dateAndTime = System.DateTime.Now.ToString("yyyy-MM-dd-HH:mm");
 
-        file = File.Create(Application.persistentDataPath + "/usersettings.minerush");
-        bf.Serialize(file, data);
-        file.Close();
+        using FileStream newFile = File.Create(Application.persistentDataPath + "/usersettings.minerush");
+        bf.Serialize(newFile, data);
+        newFile.Close();
 
     }
 
@@ -63,7 +65,7 @@ public class SettingsScript : MonoBehaviour
 
     private void SettingsButtonClick()
     {
-        consentToggle.isOn = GetConsent();
+        consentToggle.SetIsOnWithoutNotify(GetConsent());
         settingsCanvas.gameObject.SetActive(true);
     }
 }
