@@ -33,7 +33,7 @@ namespace GooglePlayGames
 
         bool signedIn;
 
-        // The local player is always signed in, with the answer on the next frame, as the service answers later.
+        // The local player is always signed in; the answer comes on the next frame, as the service's does.
         public void Authenticate(Action<bool> callback) => Engine.later += () => callback(signedIn = true);
 
         // A score is taken only once the player is signed in.
