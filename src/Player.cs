@@ -54,7 +54,7 @@ public class Player : MonoBehaviour
         PlayerPrefs.SetString("DEAD", "False");
 
         //Gets the saved pearls if they exists.
-        this.collectedPearls = ScoreCounter.SLH.LoadPearls();
+        this.collectedPearls = ScoreCounter.scoreCounter.LoadPearls();
 
         //Sets the text for the collected amounts of pearls
         pearlText.text = collectedPearls.ToString();
@@ -75,7 +75,7 @@ public class Player : MonoBehaviour
         if (dead)
         {
             IncreaseFailureRate();
-            ScoreCounter.SLH.SavePearls(collectedPearls);
+            ScoreCounter.scoreCounter.SavePearls(collectedPearls);
             SceneManager.LoadScene("Menu_Scene");
         }
         else
@@ -151,7 +151,7 @@ public class Player : MonoBehaviour
             Handheld.Vibrate();
             dead = true;
             PlayerPrefs.SetString("DEAD", "True");
-            ScoreCounter.SLH.SetNewHighscore();
+            ScoreCounter.scoreCounter.SetNewHighscore();
         }
 
         else if (other.gameObject.CompareTag("Pickup"))

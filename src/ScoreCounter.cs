@@ -7,7 +7,7 @@ public class ScoreCounter : MonoBehaviour {
 
     public Text ScoreText;
     private int score;
-    public static ScoreCounter SLH;
+    public static ScoreCounter scoreCounter;
     private int highscore;
     public Text currentHighscore;    
     public float speed;
@@ -49,15 +49,15 @@ public class ScoreCounter : MonoBehaviour {
     {
         QualitySettings.vSyncCount = 0;
         Application.targetFrameRate = 60;
-        if (SLH == null)
+        if (scoreCounter == null)
         {
-            SLH = this;
+            scoreCounter = this;
         }
-        else if (SLH != this)
+        else if (scoreCounter != this)
         {
-            highscore = SLH.highscore;
-            Destroy(SLH);
-            SLH = this;
+            highscore = scoreCounter.highscore;
+            Destroy(scoreCounter);
+            scoreCounter = this;
         }
         bool hasHighscore = Load();
 
