@@ -107,7 +107,7 @@ public class Player : MonoBehaviour
 
     private void IncreaseFailureRate()
     {
-        if (IncreaseFailureRateExists())
+        if (FailureRateFileExists())
         {
             BinaryFormatter bf = new BinaryFormatter();
             bf.Binder = new SaveDataBinder();
@@ -121,10 +121,10 @@ public class Player : MonoBehaviour
         }
         else
         {
-            CreateIncreaseFailureRate();
+            CreateFailureRateFile();
         }
     }
-    private bool IncreaseFailureRateExists()
+    private bool FailureRateFileExists()
     {
         if (File.Exists(Application.persistentDataPath + "/failurerate.minerush"))
         {
@@ -133,7 +133,7 @@ public class Player : MonoBehaviour
         return false;
     }
 
-    private void CreateIncreaseFailureRate()
+    private void CreateFailureRateFile()
     {
         BinaryFormatter bf = new BinaryFormatter();
         FileStream file = File.Create(Application.persistentDataPath + "/failurerate.minerush");
