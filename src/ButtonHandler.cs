@@ -45,7 +45,7 @@ public class ButtonHandler : MonoBehaviour
         playButton.onClick.AddListener(StartGame);
         shopButton.onClick.AddListener(GoToShop);
         leaderBoardButton.onClick.AddListener(GoToLeaderBoard);
-        soundButton.onClick.AddListener(UpdateeSoundFile);
+        soundButton.onClick.AddListener(UpdateSoundFile);
 
         if (PlayerPrefs.GetString("Latest_Score") != null)
         {
@@ -245,7 +245,7 @@ public class ButtonHandler : MonoBehaviour
         stream.Close();
     }
 
-    public void UpdateeSoundFile()
+    public void UpdateSoundFile()
     {
         BinaryFormatter binaryFormatter = new BinaryFormatter();
         FileStream stream = File.Create(Application.persistentDataPath + "/sound.minerush");
