@@ -66,7 +66,7 @@ public class ButtonHandler : MonoBehaviour
             HighscoreText.text = "Highscore: " + highscore;
         }
 
-        if (!LoadSkins())
+        if (!SkinsFileExists())
         {
             CreateSkinsFile();
         }
@@ -74,7 +74,7 @@ public class ButtonHandler : MonoBehaviour
         SetShopButtonImage();
     }
 
-    bool LoadSkins()
+    bool SkinsFileExists()
     {
         if (File.Exists(Application.persistentDataPath + "/skins.minerush"))
         {
