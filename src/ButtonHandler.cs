@@ -52,8 +52,7 @@ public class ButtonHandler : MonoBehaviour
             LatestScoreText.text = PlayerPrefs.GetString("Latest_Score");
         }
 
-        int pearlVal = LoadPearls();
-        PearlText.text = pearlVal.ToString();
+        PearlText.text = LoadPearls().ToString();
 
         int highscore = LoadHighscore();
         if (highscore <= 0)

@@ -32,8 +32,6 @@ public class LeaderboardHandlerScript : MonoBehaviour
 
     private int GetHighscore()
     {
-
-        int temp;
         if (File.Exists(Application.persistentDataPath + "/highscore.minerush"))
         {
             BinaryFormatter formatter = new BinaryFormatter();
@@ -41,16 +39,10 @@ public class LeaderboardHandlerScript : MonoBehaviour
             FileStream stream = File.Open(Application.persistentDataPath + "/highscore.minerush", FileMode.Open);
             PlayerData data = (PlayerData)formatter.Deserialize(stream);
             stream.Close();
-            temp = data.highscore;
-
+            return data.highscore;
         }
 
-        else
-        {
-            temp = 0;
-        }
-
-        return temp;
+        return 0;
     }
     public void OpenLeaderboard()
     {

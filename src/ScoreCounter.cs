@@ -59,9 +59,7 @@ public class ScoreCounter : MonoBehaviour {
             Destroy(scoreCounter);
             scoreCounter = this;
         }
-        bool hasHighscore = Load();
-
-        if (!hasHighscore)
+        if (!Load())
         {
             currentHighscore.text ="Highscore: ";
         }
